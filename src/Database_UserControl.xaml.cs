@@ -45,6 +45,23 @@ namespace jallelix
             return Convert.ToInt32(new SQLiteCommand("SELECT COUNT(`user_id`) FROM `tbl_users`;", sqliteCon).ExecuteScalar());
         }
 
+        private void btnShowExcell_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog();
+            dialog.DefaultExt = ".xlsx";
+            dialog.Filter = "Excel Files|*.xls;*.xlsx;*.xlsm";
+            if (dialog.ShowDialog() == true)
+            {
+                filename = dialog.FileName;
+                log("مسیر انتخاب شده شما: " + filename, "#FED14B");
+                System.Diagnostics.Process.Start(filename);
+            }
+            else
+            {
+                log("عملیات متوقف شد", "#EA3939");
+            }
+        }
+
         private void btnImportExcel_MouseDown(object sender, MouseButtonEventArgs e)
         {
 
