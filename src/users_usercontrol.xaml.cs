@@ -475,7 +475,7 @@ namespace jallelix
             btnEdit.Visibility = Visibility.Hidden; //براي دکمه ذخيره   
         }
         /// <summary>
-        /// Rewrites the national ID in every facility that refers to the old one, then updates the
+        /// Rewrites the customer code in every facility that refers to the old one, then updates the
         /// customer row.
         /// </summary>
         private void update(string[] data)
@@ -493,16 +493,16 @@ namespace jallelix
             {
                 sqlite_connection.Open();
 
-                // The old national ID must be read before the tbl_users update below overwrites
+                // The old customer code must be read before the tbl_users update below overwrites
                 // it. Otherwise the facility rows could not be matched.
-                string nationalCode = string.Empty;
+                string oldCode = string.Empty;
                 SQLiteCommand customer_cmd = new SQLiteCommand("SELECT * FROM  `tbl_users` WHERE `user_id` = @id;", sqlite_connection);
                 customer_cmd.Parameters.AddWithValue("@id", data[0]);
                 customer_cmd.ExecuteNonQuery();
                 SQLiteDataReader customer_reader = customer_cmd.ExecuteReader();
                 while (customer_reader.Read())
                 {
-                    nationalCode = customer_reader["user_nationalcode"].ToString();
+                    oldCode = customer_reader["user_code"].ToString();
                 }
 
 
@@ -520,61 +520,61 @@ namespace jallelix
                     sponsor3 = sqlite_datareader["faci_sponsor3"].ToString();
                     sponsor4 = sqlite_datareader["faci_sponsor4"].ToString();
                     sponsor5 = sqlite_datareader["faci_sponsor5"].ToString();
-                    if (nationalCode == borrower)
+                    if (oldCode == borrower)
                     {
                         SQLiteCommand faci_cmd;
                         faci_cmd = sqlite_connection.CreateCommand();
                         // Each of the six columns is updated separately, so a person who is both
                         // borrower and sponsor is renamed in each role.
                         faci_cmd.CommandText = "UPDATE `tbl_facilities` SET " + " 'faci_borrower'=@nationalcode WHERE `faci_borrower` = @oldValue;";
-                        faci_cmd.Parameters.AddWithValue("@nationalcode", data[3]);
+                        faci_cmd.Parameters.AddWithValue("@nationalcode", data[1]);
                         faci_cmd.Parameters.AddWithValue("@oldValue", borrower);
                         faci_cmd.ExecuteNonQuery();
                     }
-                    if (nationalCode == sponsor1)
+                    if (oldCode == sponsor1)
                     {
                         SQLiteCommand faci_cmd;
                         faci_cmd = sqlite_connection.CreateCommand();
                         faci_cmd.CommandText = "UPDATE `tbl_facilities` SET " + " 'faci_sponsor1'=@nationalcode WHERE `faci_sponsor1` = @oldValue;";
-                        faci_cmd.Parameters.AddWithValue("@nationalcode", data[3]);
+                        faci_cmd.Parameters.AddWithValue("@nationalcode", data[1]);
                         faci_cmd.Parameters.AddWithValue("@oldValue", sponsor1);
                         faci_cmd.ExecuteNonQuery();
                     }
-                    if (nationalCode == sponsor2)
+                    if (oldCode == sponsor2)
                     {
                         SQLiteCommand faci_cmd;
                         faci_cmd = sqlite_connection.CreateCommand();
                         faci_cmd.CommandText = "UPDATE `tbl_facilities` SET " + " 'faci_sponsor2'=@nationalcode WHERE `faci_sponsor2` = @oldValue;";
-                        faci_cmd.Parameters.AddWithValue("@nationalcode", data[3]);
+                        faci_cmd.Parameters.AddWithValue("@nationalcode", data[1]);
                         faci_cmd.Parameters.AddWithValue("@oldValue", sponsor2);
                         faci_cmd.ExecuteNonQuery();
                     }
 
-                    if (nationalCode == sponsor3)
+                    if (oldCode == sponsor3)
                     {
                         SQLiteCommand faci_cmd;
                         faci_cmd = sqlite_connection.CreateCommand();
                         faci_cmd.CommandText = "UPDATE `tbl_facilities` SET " + " 'faci_sponsor3'=@nationalcode WHERE `faci_sponsor3` = @oldValue;";
-                        faci_cmd.Parameters.AddWithValue("@nationalcode", data[3]);
+                        faci_cmd.Parameters.AddWithValue("@nationalcode", data[1]);
                         faci_cmd.Parameters.AddWithValue("@oldValue", sponsor3);
                         faci_cmd.ExecuteNonQuery();
                     }
-                    if (nationalCode == sponsor4)
+                    if (oldCode == sponsor4)
                     {
                         SQLiteCommand faci_cmd;
                         faci_cmd = sqlite_connection.CreateCommand();
                         faci_cmd.CommandText = "UPDATE `tbl_facilities` SET " + " 'faci_sponsor4'=@nationalcode WHERE `faci_sponsor4` = @oldValue;";
-                        faci_cmd.Parameters.AddWithValue("@nationalcode", data[3]);
+                        faci_cmd.Parameters.AddWithValue("@nationalcode", data[1]);
                         faci_cmd.Parameters.AddWithValue("@oldValue", sponsor4);
                         faci_cmd.ExecuteNonQuery();
                     }
 
-                    if (nationalCode == sponsor5)
+                    if (oldCode == sponsor5)
                     {
                         SQLiteCommand faci_cmd;
                         faci_cmd = sqlite_connection.CreateCommand();
                         faci_cmd.CommandText = "UPDATE `tbl_facilities` SET " + " 'faci_sponsor5'=@nationalcode WHERE `faci_sponsor5` = @oldValue;";
-                        faci_cmd.Parameters.AddWithValue("@nationalcode", data[3]);
+                        faci_cmd.Parameters.AddWithValue("@nationalcode", data[1]);
                         faci_cmd.Parameters.AddWithValue("@oldValue", sponsor5);
                         faci_cmd.ExecuteNonQuery();
                     }
@@ -752,9 +752,8 @@ namespace jallelix
         #region  search
 
         /// <summary>
-        /// Runs on every keystroke. With empty text, loadCustomer runs and then the search still
-        /// runs with pattern "%%", which matches every row whose columns are not all null and
-        /// replaces the paged view.
+        /// Runs on every keystroke. With empty text, loadCustomer restores the paged view and the
+        /// search is skipped.
         /// </summary>
         private void _txtSearch_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -762,6 +761,7 @@ namespace jallelix
             if (text == string.Empty)
             {
                 loadCustomer();
+                return;
             }
             // Only this fixed condition text is concatenated into the SQL. The user's text is
             // passed as the @text parameter.
