@@ -165,6 +165,7 @@ namespace jallelix
             finally
             {
                 cn.Close();
+                con.Close();
             }
         }
 
@@ -237,10 +238,16 @@ namespace jallelix
             System.Windows.MessageBox.Show(serverDatabase);
             // The selected file replaces the live database with a raw file copy, and overwrite is
             // allowed. No connection from this control stays open here, but a connection left open
-            // elsewhere can make the copy fail with an IOException. That exception is not caught
-            // in this method.
-            System.IO.File.Copy(filename, serverDatabase, true);
-            log("بانک اطلاعاتی با موفقیت تغییر یافت","#3FA641");
+            // elsewhere can make the copy fail with an IOException, which is logged.
+            try
+            {
+                System.IO.File.Copy(filename, serverDatabase, true);
+                log("بانک اطلاعاتی با موفقیت تغییر یافت","#3FA641");
+            }
+            catch (Exception x)
+            {
+                log(x.Message, "#EA3939");
+            }
         }
 
         public void log(String str,string colorText)
@@ -270,12 +277,14 @@ namespace jallelix
                 {
                     try
                     {
-                        SQLiteConnection c = new SQLiteConnection(dbConnectionString);
-                        c.Open();
-                        // Both tables are cleared in one command but with no transaction. If the
-                        // second delete fails, the users are already gone.
-                        new SQLiteCommand("DELETE FROM tbl_users;DELETE FROM tbl_facilities", c).ExecuteNonQuery();
-                        c.Close();
+                        using (SQLiteConnection c = new SQLiteConnection(dbConnectionString))
+                        {
+                            c.Open();
+                            // Both tables are cleared in one command but with no transaction. If the
+                            // second delete fails, the users are already gone.
+                            new SQLiteCommand("DELETE FROM tbl_users;DELETE FROM tbl_facilities", c).ExecuteNonQuery();
+                            c.Close();
+                        }
                         log("کلیه مشتریان حذف شد", "#ff00ff");
                     }
                     catch (Exception x)

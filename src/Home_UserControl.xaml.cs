@@ -56,6 +56,8 @@ namespace jallelix
 
 
                 }
+                dr.Close();
+                conn.Close();
             }
             catch (Exception ex)
             {

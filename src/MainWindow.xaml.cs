@@ -47,13 +47,15 @@ namespace jallelix
                 // and a missing table lands in the catch below.
                 totalUsers.Content = cmdCount.ExecuteScalar().ToString();
 
-                // Close is skipped when a query throws, leaving the connection for the finalizer.
-                conn.Close();
-
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                // Closed on every path, also when the open or the query throws.
+                conn.Close();
             }
 
 

@@ -62,8 +62,9 @@ namespace jallelix
         private void txt_sms_TextChanged(object sender, TextChangedEventArgs e)
         {
             int charCount = txt_sms.Text.Length;
+            flag1 = flag2 = flag3 = flag4 = flag5 = 0;
 
-            if (charCount > 0 && charCount < 70)
+            if (charCount > 0 && charCount <= 70)
             {
                 lblCount.Content = 1;
             }
@@ -98,8 +99,9 @@ namespace jallelix
         private void txt_sms_PreviewCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             int charCount = txt_sms.Text.Length;
+            flag1 = flag2 = flag3 = flag4 = flag5 = 0;
 
-            if (charCount > 0 && charCount < 70) {
+            if (charCount > 0 && charCount <= 70) {
                 lblCount.Content = 1;
             }
             if (charCount > 70 && flag1 == 0)
@@ -118,11 +120,11 @@ namespace jallelix
             if (charCount > 264 && flag4 == 0)
             {
                 lblCount.Content = 5;
-                flag3 = 1;
+                flag4 = 1;
             }
             if (charCount > 330 && flag5 == 0){
                 lblCount.Content = 6;
-                flag4 = 1;
+                flag5 = 1;
             }
 
             lblChar.Content = charCount;
@@ -137,7 +139,7 @@ namespace jallelix
 
                 string json = null;
 
-                string url = "http://kaviyansms.com/webservice/rest/sms_send?note_arr[]=" + Uri.EscapeDataString(note) + "&login_username=" + user + "&login_password=" + pass + "&receiver_number=" + phoneNumb + "&sender_number=" + phone;
+                string url = "http://kaviyansms.com/webservice/rest/sms_send?note_arr[]=" + Uri.EscapeDataString(note) + "&login_username=" + Uri.EscapeDataString(user) + "&login_password=" + Uri.EscapeDataString(pass) + "&receiver_number=" + Uri.EscapeDataString(phoneNumb) + "&sender_number=" + Uri.EscapeDataString(phone);
 
                 using (var client = new WebClient())
                 {

@@ -68,12 +68,12 @@ namespace jallelix
                             txtPrice.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("#E64C3C");
                             txtPrice.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#000");
                         }
-                        if (intValue > 100000 && intValue < 200000)
+                        if (intValue >= 100000 && intValue < 200000)
                         {
                             txtPrice.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("#F6B100");
                             txtPrice.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#000");
                         }
-                        if (intValue > 200000)
+                        if (intValue >= 200000)
                         {
                             txtPrice.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("#0AA34E");
                             txtPrice.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#000");
@@ -381,6 +381,7 @@ namespace jallelix
             finally
             {
                 excel_con.Close();
+                sqliteCon.Close();
             }
         }
         #endregion MethodBtn
@@ -531,6 +532,10 @@ namespace jallelix
                 text = webClient.DownloadString(url);
             }
             JObject json = JObject.Parse(text);
+            if (json["result"].ToString() != "True")
+            {
+                throw new Exception("ارسال نا موفق" + json["error"]);
+            }
         }
 
         private static string encodeQuery(string value)
@@ -557,11 +562,14 @@ namespace jallelix
                     borrower = reader["sms_borrower"].ToString();
                     sponsor = reader["sms_sponsor"].ToString();
                 }
-                sqliteCon.Close();
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                sqliteCon.Close();
             }
         }
         #endregion Method

@@ -172,11 +172,13 @@ namespace jallelix
             {
                 count = Convert.ToInt32(sqlite_datareader["total"].ToString());
             }
+            sqlite_datareader.Close();
             // An empty code skips the block, so a customer without a code always reaches the
             // confirmation prompt.
             if (count > 0 && userCode != string.Empty)
             {
                 MessageBox.Show("این مشتری به عنوان وام گیرنده یا ضامن در تسهیلات تعریف شده است\nبرای حذف این مشتری ابتدار تسهیلات مربوطه را ویرایش نمائید", "هشدار", MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.OK);
+                sqlite_connection.Close();
                 return;
             }
             // The prompt defaults to No, so pressing Enter does not delete.
@@ -208,8 +210,8 @@ namespace jallelix
         {
             string phone = string.Empty;
             string name = string.Empty;
-            // There is no try here. With no selected row, the index throws out of the handler.
-            DataRowView catRowView = (DataRowView)datagrid.SelectedItems[0];
+            // The row is the one whose button was clicked, so no selection is needed.
+            DataRowView catRowView = ((FrameworkElement)sender).DataContext as DataRowView;
             if (catRowView != null)
             {
                 name = catRowView["user_name"].ToString();
@@ -229,7 +231,7 @@ namespace jallelix
         #region PrivateFunctions
         /// <summary>
         /// Binds a fresh DataTable to the grid. In SQLite, "LIMIT a,b" means skip a rows and take b
-        /// rows. With min 15 and max 30 this shows up to 30 rows starting at offset 15. With the
+        /// rows. With min 15 and max 30 this shows up to 15 rows starting at offset 15. With the
         /// initial 0 and 15 it shows the first 15.
         /// </summary>
         private void loadCustomer()
@@ -240,7 +242,7 @@ namespace jallelix
                 sqlite_connection.Open();
                 // Rows are ordered newest id first, so a new insert appears at the top of the
                 // first page.
-                SQLiteCommand sqlite_command = new SQLiteCommand("SELECT * FROM  `tbl_users` ORDER BY `user_id` DESC limit " + min + "," + max + "", sqlite_connection);
+                SQLiteCommand sqlite_command = new SQLiteCommand("SELECT * FROM  `tbl_users` ORDER BY `user_id` DESC limit " + min + "," + (max - min) + "", sqlite_connection);
                 sqlite_command.ExecuteNonQuery();
                 SQLiteDataAdapter adapter1 = new SQLiteDataAdapter();
                 DataTable dt = new DataTable("tbl_users");
@@ -259,12 +261,12 @@ namespace jallelix
         }
         #endregion
         /// <summary>
-        /// Reads the id and customer code from the selected row. The delete guard works on the
+        /// Reads the id and customer code from the clicked row. The delete guard works on the
         /// code, not the national ID.
         /// </summary>
         private void btn_delete_Click(object sender, RoutedEventArgs e)
         {
-            DataRowView catRowView = (DataRowView)datagrid.SelectedItems[0];
+            DataRowView catRowView = ((FrameworkElement)sender).DataContext as DataRowView;
             if (catRowView != null)
             {
                 int id = int.Parse(catRowView["user_id"].ToString());
@@ -296,6 +298,12 @@ namespace jallelix
                     lblmin.Content = min;
                     lblmax.Content = max;
                 }
+            }
+            else
+            {
+                // There is no next page, so the fields go back to the page still shown.
+                min = int.Parse(lblmin.Content.ToString());
+                max = int.Parse(lblmax.Content.ToString());
             }
         }
 
@@ -331,6 +339,7 @@ namespace jallelix
             SQLiteCommand cmd = new SQLiteCommand("select count(user_id) from `tbl_users`", sqlite_connection);
             RowCount = 0;
             RowCount = Convert.ToInt32(cmd.ExecuteScalar());
+            sqlite_connection.Close();
             return RowCount;
         }
         /// <summary>
@@ -400,11 +409,13 @@ namespace jallelix
                 {
                     count = Convert.ToInt32(sqlite_datareader["total"].ToString());
                 }
+                sqlite_datareader.Close();
                 if (count > 0)
                 {
                     MessageBox.Show("شماره مشتری وارد شده تکراری می باشد\nلطفا شماره مشتری را تغییر دهید", "خطای سیستم", MessageBoxButton.OK, MessageBoxImage.Error);
                     // Returns before the insert. The entered values stay in the form for
                     // correction.
+                    sqlite_connection.Close();
                     return;
                 }
                 var SQLITE_commandInsert = sqlite_connection.CreateCommand();
@@ -462,6 +473,8 @@ namespace jallelix
             {
                 count = Convert.ToInt32(sqlite_datareader["total"].ToString());
             }
+            sqlite_datareader.Close();
+            sqlite_connection.Close();
             if (count > 0)
             {
                 MessageBox.Show("شماره مشتری وارد شده تکراری می باشد\nلطفا شماره مشتری را تغییر دهید", "خطای سیستم", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -508,11 +521,12 @@ namespace jallelix
 
                 // Scans every facility. Each match issues an UPDATE over all rows holding the old
                 // value in that column. If later rows match again, the same update runs again and
-                // changes nothing further.
+                // changes nothing further. A customer without an old code stands in no facility,
+                // so the scan is skipped and empty slots stay empty.
                 SQLiteCommand cmd = new SQLiteCommand("SELECT * FROM  `tbl_facilities`;", sqlite_connection);
                 cmd.ExecuteNonQuery();
                 SQLiteDataReader sqlite_datareader = cmd.ExecuteReader();
-                while (sqlite_datareader.Read())
+                while (oldCode != string.Empty && sqlite_datareader.Read())
                 {
                     borrower = sqlite_datareader["faci_borrower"].ToString();
                     sponsor1 = sqlite_datareader["faci_sponsor1"].ToString();
@@ -743,9 +757,10 @@ namespace jallelix
             }
             finally
             {
-                // Closes the Excel connection on every path, including the early return when
-                // nothing is to be imported.
+                // Closes both connections on every path, including the early return when nothing
+                // is to be imported and an error in the middle of the import.
                 excelConnection.Close();
+                sqlite_connection.Close();
             }
         }
         #endregion
