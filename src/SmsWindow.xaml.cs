@@ -139,7 +139,7 @@ namespace jallelix
 
                 string json = null;
 
-                string url = "http://kaviyansms.com/webservice/rest/sms_send?note_arr[]=" + Uri.EscapeDataString(note) + "&login_username=" + Uri.EscapeDataString(user) + "&login_password=" + Uri.EscapeDataString(pass) + "&receiver_number=" + Uri.EscapeDataString(phoneNumb) + "&sender_number=" + Uri.EscapeDataString(phone);
+                string url = "http://kaviyansms.com/webservice/rest/sms_send?note_arr[]=" + Uri.EscapeDataString(note) + "&login_username=" + Sms_UserControl.encodeQuery(user) + "&login_password=" + Sms_UserControl.encodeQuery(pass) + "&receiver_number=" + Sms_UserControl.encodeQuery(phoneNumb) + "&sender_number=" + Sms_UserControl.encodeQuery(phone);
 
                 using (var client = new WebClient())
                 {

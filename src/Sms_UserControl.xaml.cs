@@ -538,7 +538,7 @@ namespace jallelix
             }
         }
 
-        private static string encodeQuery(string value)
+        internal static string encodeQuery(string value)
         {
             return value == null ? string.Empty : Uri.EscapeDataString(value);
         }
