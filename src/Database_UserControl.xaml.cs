@@ -116,8 +116,7 @@ namespace jallelix
                     con.Close();
                     if (counter == 0)
                     {
-                        var dbnn = dr[0].ToString();
-                        if ((dbnn != string.Empty) || dbnn != "")
+                        if (user_code != string.Empty)
                         {
                             rows.Add(new string[] { dr[0].ToString(), dr[1].ToString(), dr[2].ToString(), dr[3].ToString(), dr[4].ToString(), dr[5].ToString(), dr[6].ToString() });
                         }
@@ -174,10 +173,9 @@ namespace jallelix
 
             try{
 
-                System.Globalization.PersianCalendar pc1 = new System.Globalization.PersianCalendar();
                 // The date is formatted as Persian year, month and day, zero-padded to 4, 2 and 2
                 // digits.
-                string dateNow = String.Format("{0:0000}-{1:00}-{2:00}", pc1.GetYear(DateTime.Now), pc1.GetMonth(DateTime.Now), pc1.GetDayOfMonth(DateTime.Now));
+                string dateNow = String.Format("{0:0000}-{1:00}-{2:00}", pc.GetYear(DateTime.Now), pc.GetMonth(DateTime.Now), pc.GetDayOfMonth(DateTime.Now));
                 var savefile = new Microsoft.Win32.SaveFileDialog();
                 if (savefile.ShowDialog() == true)
                 {
@@ -256,10 +254,9 @@ namespace jallelix
             // The timestamp is hours, minutes and seconds without padding, so 9:05:03 shows as
             // "9:5:3".
             Item.Content = pc.GetHour(DateTime.Now) + ":" + pc.GetMinute(DateTime.Now) + ":" + pc.GetSecond(DateTime.Now) + "=> " + str;
-            SolidColorBrush brush = new SolidColorBrush();
             // The color must be a string that BrushConverter can parse, such as "#RRGGBB". An
             // unparsable value throws and no log line is added.
-            brush = (SolidColorBrush)new BrushConverter().ConvertFrom(colorText);
+            SolidColorBrush brush = (SolidColorBrush)new BrushConverter().ConvertFrom(colorText);
             Item.Foreground = brush;
             logBx.Items.Add(Item);
             // Scrolling to the last item keeps the newest entry visible. The list always has at

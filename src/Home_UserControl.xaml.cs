@@ -38,7 +38,6 @@ namespace jallelix
                 // The select runs once here and again as a reader below, so the table is read
                 // twice per load.
                 cmd.ExecuteNonQuery();
-                SQLiteDataAdapter sda = new SQLiteDataAdapter();
                 SQLiteDataReader dr = cmd.ExecuteReader();
                 // Every row overwrites the labels and boxes, so with several config rows the last
                 // one read is shown; with none the fields keep their previous text.
@@ -67,19 +66,17 @@ namespace jallelix
 
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
-            SQLiteConnection conn = new SQLiteConnection(dbConnectionString);
-
             try
             {
-                using (SQLiteConnection conun = new SQLiteConnection(dbConnectionString))
+                using (SQLiteConnection conn = new SQLiteConnection(dbConnectionString))
                 {
                     // Only the row with config_id 1 is updated; if that row is missing the save
                     // changes nothing and raises no error.
                     String query = "UPDATE `tbl_config` SET `config_code`=@code, `config_name`=@name, `config_tell`=@tell, `config_address`=@address WHERE `config_id` = '1'; ";
 
 
-                    conun.Open();
-                    using (SQLiteCommand cmd = new SQLiteCommand(query, conun))
+                    conn.Open();
+                    using (SQLiteCommand cmd = new SQLiteCommand(query, conn))
                     {
                         cmd.Parameters.AddWithValue("@code", txtCode.Text);
                         cmd.Parameters.AddWithValue("@name", txtName.Text);

@@ -14,7 +14,7 @@ namespace jallelix
     /// </summary>
     public partial class SmsWindow : Window
     {
-        String user, pass, phone, api, numbers;
+        String user, pass, phone, api;
         private string dbConnectionString = "Data Source=database.sqlite;Version=3;";
         int flag1 = 0;
         int flag2 = 0;

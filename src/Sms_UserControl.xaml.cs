@@ -80,7 +80,7 @@ namespace jallelix
                         }
                         txtPrice.Text = intValue.ToString("N0") + " ريال ";
                     }
-                    catch (Exception ex) {
+                    catch (Exception) {
                         MessageBox.Show("لطفا نام کاربری و کلمه عبور خود را چک کنید");
                     }
                 }
@@ -131,7 +131,6 @@ namespace jallelix
 
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
-            SQLiteConnection sqliteCon = new SQLiteConnection(dbConnectionString);
             try
             {
                 using (SQLiteConnection c = new SQLiteConnection(dbConnectionString))
@@ -155,7 +154,6 @@ namespace jallelix
         }
         private void loadSmsInfo()
         {
-            SQLiteConnection sqliteCon = new SQLiteConnection(dbConnectionString);
             try
             {
                 using (SQLiteConnection c = new SQLiteConnection(dbConnectionString))
@@ -185,7 +183,6 @@ namespace jallelix
         }
         private void saveChng(string whereSql, params SQLiteParameter[] parameters)
         {
-            SQLiteConnection sqliteCon = new SQLiteConnection(dbConnectionString);
             try
             {
                 using (SQLiteConnection c = new SQLiteConnection(dbConnectionString))
@@ -246,8 +243,6 @@ namespace jallelix
             #endregion Bind Select Folder
             System.Data.OleDb.OleDbConnection excel_con = new System.Data.OleDb.OleDbConnection(@"Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties=\"Excel 12.0 Macro;HDR = YES;ImportMixedTypes=Text;TypeGuessRows=0\"");
             System.Data.OleDb.OleDbCommand oconn = new System.Data.OleDb.OleDbCommand("select * from [Sheet1$]", excel_con);
-            DataSet ds = new DataSet();
-            System.Data.OleDb.OleDbDataAdapter adp = new System.Data.OleDb.OleDbDataAdapter();
             try
             {
                 excel_con.Open();

@@ -167,7 +167,6 @@ namespace jallelix
             // is used.
             SQLITE_command.ExecuteNonQuery();
             SQLiteDataReader sqlite_datareader = SQLITE_command.ExecuteReader();
-            count = 0;
             while (sqlite_datareader.Read())
             {
                 count = Convert.ToInt32(sqlite_datareader["total"].ToString());
@@ -191,8 +190,7 @@ namespace jallelix
             {
                 try
                 {
-                    SQLiteCommand sqlite_cmd;
-                    sqlite_cmd = sqlite_connection.CreateCommand();
+                    SQLiteCommand sqlite_cmd = sqlite_connection.CreateCommand();
                     // The id comes from int.Parse, so only a number is concatenated into the SQL.
                     sqlite_cmd.CommandText = "DELETE FROM tbl_users WHERE `user_id`=" + id + " ";
                     sqlite_cmd.ExecuteNonQuery();
@@ -337,7 +335,6 @@ namespace jallelix
             SQLiteConnection sqlite_connection = new SQLiteConnection(dbConnectionString);
             sqlite_connection.Open();
             SQLiteCommand cmd = new SQLiteCommand("select count(user_id) from `tbl_users`", sqlite_connection);
-            RowCount = 0;
             RowCount = Convert.ToInt32(cmd.ExecuteScalar());
             sqlite_connection.Close();
             return RowCount;
@@ -404,7 +401,6 @@ namespace jallelix
                 // The count query runs twice, here through ExecuteReader and once more just above.
                 // The value read here decides.
                 SQLiteDataReader sqlite_datareader = SQLITE_command.ExecuteReader();
-                count = 0;
                 while (sqlite_datareader.Read())
                 {
                     count = Convert.ToInt32(sqlite_datareader["total"].ToString());
@@ -450,8 +446,7 @@ namespace jallelix
         private void btnEdit_Click(object sender, RoutedEventArgs e)
         {
             SQLiteConnection sqlite_connection = new SQLiteConnection(dbConnectionString);
-            int id = 0;
-            id = int.Parse(txtIdHidden.Text.ToString());
+            int id = int.Parse(txtIdHidden.Text.ToString());
             string code = txtCode.Text.ToString();
             string name = txtName.Text.ToString();
             string nationalcode = txtNationalcode.Text.ToString();
@@ -468,7 +463,6 @@ namespace jallelix
             SQLITE_command.Parameters.AddWithValue("@id", id);
             SQLITE_command.ExecuteNonQuery();
             SQLiteDataReader sqlite_datareader = SQLITE_command.ExecuteReader();
-            count = 0;
             while (sqlite_datareader.Read())
             {
                 count = Convert.ToInt32(sqlite_datareader["total"].ToString());
@@ -536,8 +530,7 @@ namespace jallelix
                     sponsor5 = sqlite_datareader["faci_sponsor5"].ToString();
                     if (oldCode == borrower)
                     {
-                        SQLiteCommand faci_cmd;
-                        faci_cmd = sqlite_connection.CreateCommand();
+                        SQLiteCommand faci_cmd = sqlite_connection.CreateCommand();
                         // Each of the six columns is updated separately, so a person who is both
                         // borrower and sponsor is renamed in each role.
                         faci_cmd.CommandText = "UPDATE `tbl_facilities` SET " + " 'faci_borrower'=@nationalcode WHERE `faci_borrower` = @oldValue;";
@@ -547,8 +540,7 @@ namespace jallelix
                     }
                     if (oldCode == sponsor1)
                     {
-                        SQLiteCommand faci_cmd;
-                        faci_cmd = sqlite_connection.CreateCommand();
+                        SQLiteCommand faci_cmd = sqlite_connection.CreateCommand();
                         faci_cmd.CommandText = "UPDATE `tbl_facilities` SET " + " 'faci_sponsor1'=@nationalcode WHERE `faci_sponsor1` = @oldValue;";
                         faci_cmd.Parameters.AddWithValue("@nationalcode", data[1]);
                         faci_cmd.Parameters.AddWithValue("@oldValue", sponsor1);
@@ -556,8 +548,7 @@ namespace jallelix
                     }
                     if (oldCode == sponsor2)
                     {
-                        SQLiteCommand faci_cmd;
-                        faci_cmd = sqlite_connection.CreateCommand();
+                        SQLiteCommand faci_cmd = sqlite_connection.CreateCommand();
                         faci_cmd.CommandText = "UPDATE `tbl_facilities` SET " + " 'faci_sponsor2'=@nationalcode WHERE `faci_sponsor2` = @oldValue;";
                         faci_cmd.Parameters.AddWithValue("@nationalcode", data[1]);
                         faci_cmd.Parameters.AddWithValue("@oldValue", sponsor2);
@@ -566,8 +557,7 @@ namespace jallelix
 
                     if (oldCode == sponsor3)
                     {
-                        SQLiteCommand faci_cmd;
-                        faci_cmd = sqlite_connection.CreateCommand();
+                        SQLiteCommand faci_cmd = sqlite_connection.CreateCommand();
                         faci_cmd.CommandText = "UPDATE `tbl_facilities` SET " + " 'faci_sponsor3'=@nationalcode WHERE `faci_sponsor3` = @oldValue;";
                         faci_cmd.Parameters.AddWithValue("@nationalcode", data[1]);
                         faci_cmd.Parameters.AddWithValue("@oldValue", sponsor3);
@@ -575,8 +565,7 @@ namespace jallelix
                     }
                     if (oldCode == sponsor4)
                     {
-                        SQLiteCommand faci_cmd;
-                        faci_cmd = sqlite_connection.CreateCommand();
+                        SQLiteCommand faci_cmd = sqlite_connection.CreateCommand();
                         faci_cmd.CommandText = "UPDATE `tbl_facilities` SET " + " 'faci_sponsor4'=@nationalcode WHERE `faci_sponsor4` = @oldValue;";
                         faci_cmd.Parameters.AddWithValue("@nationalcode", data[1]);
                         faci_cmd.Parameters.AddWithValue("@oldValue", sponsor4);
@@ -585,8 +574,7 @@ namespace jallelix
 
                     if (oldCode == sponsor5)
                     {
-                        SQLiteCommand faci_cmd;
-                        faci_cmd = sqlite_connection.CreateCommand();
+                        SQLiteCommand faci_cmd = sqlite_connection.CreateCommand();
                         faci_cmd.CommandText = "UPDATE `tbl_facilities` SET " + " 'faci_sponsor5'=@nationalcode WHERE `faci_sponsor5` = @oldValue;";
                         faci_cmd.Parameters.AddWithValue("@nationalcode", data[1]);
                         faci_cmd.Parameters.AddWithValue("@oldValue", sponsor5);
@@ -595,8 +583,7 @@ namespace jallelix
 
                 }
 
-                SQLiteCommand cmd1;
-                cmd1 = sqlite_connection.CreateCommand();
+                SQLiteCommand cmd1 = sqlite_connection.CreateCommand();
                 cmd1.CommandText = "UPDATE `tbl_users` SET "
                     + "'user_code' = @code, "
                     + "'user_name'=@name, "
@@ -680,8 +667,6 @@ namespace jallelix
 
 
             OleDbCommand cmd = new OleDbCommand("select * from [Sheet1$]", excelConnection);
-            DataSet myDataSet = new DataSet();
-            OleDbDataAdapter objDataAdapter1 = new OleDbDataAdapter();
             try
             {
                 excelConnection.Open();
@@ -709,9 +694,8 @@ namespace jallelix
                     sqlite_connection.Close();
                     if (count == 0)
                     {
-                        string cell1 = dReader[0].ToString();
                         // Rows with an empty code cell are left out.
-                        if (cell1 != String.Empty && cell1 != "")
+                        if (code != string.Empty)
                         {
                             insertRows.Add(new string[] { dReader[0].ToString(), dReader[1].ToString(), dReader[2].ToString(), dReader[3].ToString(), dReader[4].ToString(), dReader[5].ToString(), dReader[6].ToString() });
                         }
@@ -731,8 +715,7 @@ namespace jallelix
                 {
                     foreach (string[] row in insertRows)
                     {
-                        SQLiteCommand sqlite_cmd;
-                        sqlite_cmd = sqlite_connection.CreateCommand();
+                        SQLiteCommand sqlite_cmd = sqlite_connection.CreateCommand();
                         sqlite_cmd.Transaction = transaction;
                         sqlite_cmd.CommandText = "INSERT INTO `tbl_users` ('user_code', 'user_name', 'user_nationalcode', 'user_tell', 'user_phone', 'user_address', 'user_desc') VALUES (@code, @name, @nationalcode, @tell, @phone, @address, @desc) ;";
                         sqlite_cmd.Parameters.AddWithValue("@code", row[0]);
@@ -819,16 +802,14 @@ namespace jallelix
             // Shifts the icon and darkens the background while pressed. MouseLeftButtonUp restores
             // both.
             imgRefresh.Margin = new Thickness(0, 2, 4, 0);
-            SolidColorBrush custom = new SolidColorBrush();
-            custom = (SolidColorBrush)new BrushConverter().ConvertFrom("#e5e5e5");
+            SolidColorBrush custom = (SolidColorBrush)new BrushConverter().ConvertFrom("#e5e5e5");
             refreshWrap.Background = custom;
         }
 
         private void refreshWrap_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             imgRefresh.Margin = new Thickness(0, 0, 0, 0);
-            SolidColorBrush custom = new SolidColorBrush();
-            custom = (SolidColorBrush)new BrushConverter().ConvertFrom("#f5f5f5");
+            SolidColorBrush custom = (SolidColorBrush)new BrushConverter().ConvertFrom("#f5f5f5");
             refreshWrap.Background = custom;
         }
     }
