@@ -135,9 +135,9 @@ namespace jallelix
             {
                 using (SQLiteConnection c = new SQLiteConnection(dbConnectionString))
                 {
-                    string x = "UPDATE `tbl_sms` SET `sms_user` = @user, `sms_pass` = @pass, `sms_api` = '', `sms_phone` = @phone WHERE `sms_id` = '1'; ";
+                    string query = "UPDATE `tbl_sms` SET `sms_user` = @user, `sms_pass` = @pass, `sms_api` = '', `sms_phone` = @phone WHERE `sms_id` = '1'; ";
                     c.Open();
-                    using (SQLiteCommand cmd = new SQLiteCommand(x, c))
+                    using (SQLiteCommand cmd = new SQLiteCommand(query, c))
                     {
                         cmd.Parameters.AddWithValue("@user", txtUser.Text);
                         cmd.Parameters.AddWithValue("@pass", txtPass.Text);
@@ -158,9 +158,9 @@ namespace jallelix
             {
                 using (SQLiteConnection c = new SQLiteConnection(dbConnectionString))
                 {
-                    string x = "SELECT * FROM  `tbl_sms` LIMIT 0, 1;";
+                    string query = "SELECT * FROM  `tbl_sms` LIMIT 0, 1;";
                     c.Open();
-                    using (SQLiteCommand cmd = new SQLiteCommand(x, c))
+                    using (SQLiteCommand cmd = new SQLiteCommand(query, c))
                     {
                         using (SQLiteDataReader reader = cmd.ExecuteReader())
                         {
@@ -181,15 +181,15 @@ namespace jallelix
                 MessageBox.Show(ex.Message);
             }
         }
-        private void saveChng(string whereSql, params SQLiteParameter[] parameters)
+        private void saveChng(string setSql, params SQLiteParameter[] parameters)
         {
             try
             {
                 using (SQLiteConnection c = new SQLiteConnection(dbConnectionString))
                 {
-                    string x = "UPDATE `tbl_sms` SET " + whereSql + " WHERE `sms_id` = '1'; ";
+                    string query = "UPDATE `tbl_sms` SET " + setSql + " WHERE `sms_id` = '1'; ";
                     c.Open();
-                    using (SQLiteCommand cmd = new SQLiteCommand(x, c))
+                    using (SQLiteCommand cmd = new SQLiteCommand(query, c))
                     {
                         cmd.Parameters.AddRange(parameters);
                         cmd.ExecuteNonQuery();
@@ -242,18 +242,18 @@ namespace jallelix
             }
             #endregion Bind Select Folder
             System.Data.OleDb.OleDbConnection excel_con = new System.Data.OleDb.OleDbConnection(@"Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties=\"Excel 12.0 Macro;HDR = YES;ImportMixedTypes=Text;TypeGuessRows=0\"");
-            System.Data.OleDb.OleDbCommand oconn = new System.Data.OleDb.OleDbCommand("select * from [Sheet1$]", excel_con);
+            System.Data.OleDb.OleDbCommand excel_cmd = new System.Data.OleDb.OleDbCommand("select * from [Sheet1$]", excel_con);
             try
             {
                 excel_con.Open();
                 System.Data.OleDb.OleDbDataReader dReader;
-                dReader = oconn.ExecuteReader();
-                string borrowerContent = string.Empty;
-                string sponsor1Content = string.Empty;
-                string sponsor2Content = string.Empty;
-                string sponsor3Content = string.Empty;
-                string sponsor4Content = string.Empty;
-                string sponsor5Content = string.Empty;
+                dReader = excel_cmd.ExecuteReader();
+                string borrowerCode = string.Empty;
+                string sponsor1Code = string.Empty;
+                string sponsor2Code = string.Empty;
+                string sponsor3Code = string.Empty;
+                string sponsor4Code = string.Empty;
+                string sponsor5Code = string.Empty;
                 string borrowerPhone = string.Empty;
                 string sponsor1Phone = string.Empty;
                 string sponsor2Phone = string.Empty;
@@ -264,103 +264,103 @@ namespace jallelix
                 while (dReader.Read())
                 {
                     borrowerPhone = sponsor1Phone = sponsor2Phone = sponsor3Phone = sponsor4Phone = sponsor5Phone = string.Empty;
-                    string checkExitFacilities = dReader[0].ToString();
-                    string whereBorrower = string.Empty;
-                    string whereSponsor1 = string.Empty;
-                    string whereSponsor2 = string.Empty;
-                    string whereSponsor3 = string.Empty;
-                    string whereSponsor4 = string.Empty;
-                    string whereSponsor5 = string.Empty;
+                    string facilityNumber = dReader[0].ToString();
+                    string borrowerNote = string.Empty;
+                    string sponsor1Note = string.Empty;
+                    string sponsor2Note = string.Empty;
+                    string sponsor3Note = string.Empty;
+                    string sponsor4Note = string.Empty;
+                    string sponsor5Note = string.Empty;
                     if (chkBorrower.IsChecked == true)
                     {
-                        borrowerContent = selectSQLITE("tbl_facilities", "`faci_number` = @faciNumber ", "faci_borrower", new SQLiteParameter("@faciNumber", checkExitFacilities));
-                        if (borrowerContent != "")
+                        borrowerCode = selectSQLITE("tbl_facilities", "`faci_number` = @faciNumber ", "faci_borrower", new SQLiteParameter("@faciNumber", facilityNumber));
+                        if (borrowerCode != "")
                         {
-                            borrowerPhone = selectSQLITE("tbl_users", "`user_code` = @userCode ", "user_phone", new SQLiteParameter("@userCode", borrowerContent)) + ",";
-                            whereBorrower = "note_arr[]=" + encodeQuery(selectSMScontent(borrowerContent, "borrower", checkExitFacilities)) + "&";
+                            borrowerPhone = selectSQLITE("tbl_users", "`user_code` = @userCode ", "user_phone", new SQLiteParameter("@userCode", borrowerCode)) + ",";
+                            borrowerNote = "note_arr[]=" + encodeQuery(selectSMScontent(borrowerCode, "borrower", facilityNumber)) + "&";
                         }
                     }
                     if (chkSponsor1.IsChecked == true)
                     {
-                        sponsor1Content = selectSQLITE("tbl_facilities", "`faci_number` = @faciNumber ", "faci_sponsor1", new SQLiteParameter("@faciNumber", checkExitFacilities));
-                        if (sponsor1Content != "")
+                        sponsor1Code = selectSQLITE("tbl_facilities", "`faci_number` = @faciNumber ", "faci_sponsor1", new SQLiteParameter("@faciNumber", facilityNumber));
+                        if (sponsor1Code != "")
                         {
-                            sponsor1Phone = selectSQLITE("tbl_users", "`user_code` = @userCode ", "user_phone", new SQLiteParameter("@userCode", sponsor1Content)) + ",";
-                            whereSponsor1 = "note_arr[]=" + encodeQuery(selectSMScontent(sponsor1Content, "sponsor", checkExitFacilities)) + "&";
+                            sponsor1Phone = selectSQLITE("tbl_users", "`user_code` = @userCode ", "user_phone", new SQLiteParameter("@userCode", sponsor1Code)) + ",";
+                            sponsor1Note = "note_arr[]=" + encodeQuery(selectSMScontent(sponsor1Code, "sponsor", facilityNumber)) + "&";
                         }
                     }
                     if (chkSponsor2.IsChecked == true)
                     {
-                        sponsor2Content = selectSQLITE("tbl_facilities", "`faci_number` = @faciNumber ", "faci_sponsor2", new SQLiteParameter("@faciNumber", checkExitFacilities));
-                        if (sponsor2Content != "")
+                        sponsor2Code = selectSQLITE("tbl_facilities", "`faci_number` = @faciNumber ", "faci_sponsor2", new SQLiteParameter("@faciNumber", facilityNumber));
+                        if (sponsor2Code != "")
                         {
-                            sponsor2Phone = selectSQLITE("tbl_users", "`user_code` = @userCode ", "user_phone", new SQLiteParameter("@userCode", sponsor2Content)) + ",";
-                            whereSponsor2 = "note_arr[]=" + encodeQuery(selectSMScontent(sponsor2Content, "sponsor", checkExitFacilities)) + "&";
+                            sponsor2Phone = selectSQLITE("tbl_users", "`user_code` = @userCode ", "user_phone", new SQLiteParameter("@userCode", sponsor2Code)) + ",";
+                            sponsor2Note = "note_arr[]=" + encodeQuery(selectSMScontent(sponsor2Code, "sponsor", facilityNumber)) + "&";
                         }
                     }
                     if (chkSponsor3.IsChecked == true)
                     {
-                        sponsor3Content = selectSQLITE("tbl_facilities", "`faci_number` = @faciNumber ", "faci_sponsor3", new SQLiteParameter("@faciNumber", checkExitFacilities));
-                        if (sponsor3Content != "")
+                        sponsor3Code = selectSQLITE("tbl_facilities", "`faci_number` = @faciNumber ", "faci_sponsor3", new SQLiteParameter("@faciNumber", facilityNumber));
+                        if (sponsor3Code != "")
                         {
-                            sponsor3Phone = selectSQLITE("tbl_users", "`user_code` = @userCode ", "user_phone", new SQLiteParameter("@userCode", sponsor3Content)) + ",";
-                            whereSponsor3 = "note_arr[]=" + encodeQuery(selectSMScontent(sponsor3Content, "sponsor", checkExitFacilities)) + "&";
+                            sponsor3Phone = selectSQLITE("tbl_users", "`user_code` = @userCode ", "user_phone", new SQLiteParameter("@userCode", sponsor3Code)) + ",";
+                            sponsor3Note = "note_arr[]=" + encodeQuery(selectSMScontent(sponsor3Code, "sponsor", facilityNumber)) + "&";
                         }
                     }
                     if (chkSponsor4.IsChecked == true)
                     {
-                        sponsor4Content = selectSQLITE("tbl_facilities", "`faci_number` = @faciNumber ", "faci_sponsor4", new SQLiteParameter("@faciNumber", checkExitFacilities));
-                        if (sponsor4Content != "")
+                        sponsor4Code = selectSQLITE("tbl_facilities", "`faci_number` = @faciNumber ", "faci_sponsor4", new SQLiteParameter("@faciNumber", facilityNumber));
+                        if (sponsor4Code != "")
                         {
-                            sponsor4Phone = selectSQLITE("tbl_users", "`user_code` = @userCode ", "user_phone", new SQLiteParameter("@userCode", sponsor4Content)) + ",";
-                            whereSponsor4 = "note_arr[]=" + encodeQuery(selectSMScontent(sponsor4Content, "sponsor", checkExitFacilities)) + "&";
+                            sponsor4Phone = selectSQLITE("tbl_users", "`user_code` = @userCode ", "user_phone", new SQLiteParameter("@userCode", sponsor4Code)) + ",";
+                            sponsor4Note = "note_arr[]=" + encodeQuery(selectSMScontent(sponsor4Code, "sponsor", facilityNumber)) + "&";
                         }
                     }
                     if (chkSponsor5.IsChecked == true)
                     {
-                        sponsor5Content = selectSQLITE("tbl_facilities", "`faci_number` = @faciNumber ", "faci_sponsor5", new SQLiteParameter("@faciNumber", checkExitFacilities));
-                        if (sponsor5Content != "")
+                        sponsor5Code = selectSQLITE("tbl_facilities", "`faci_number` = @faciNumber ", "faci_sponsor5", new SQLiteParameter("@faciNumber", facilityNumber));
+                        if (sponsor5Code != "")
                         {
-                            sponsor5Phone = selectSQLITE("tbl_users", "`user_code` = @userCode ", "user_phone", new SQLiteParameter("@userCode", sponsor5Content)) + ",";
-                            whereSponsor5 = "note_arr[]=" + encodeQuery(selectSMScontent(sponsor5Content, "sponsor", checkExitFacilities)) + "&";
+                            sponsor5Phone = selectSQLITE("tbl_users", "`user_code` = @userCode ", "user_phone", new SQLiteParameter("@userCode", sponsor5Code)) + ",";
+                            sponsor5Note = "note_arr[]=" + encodeQuery(selectSMScontent(sponsor5Code, "sponsor", facilityNumber)) + "&";
                         }
                     }
 
                     if (borrowerPhone != string.Empty)
                     {
                         borrowerPhone = borrowerPhone.Substring(0, borrowerPhone.Length - 1);
-                        whereBorrower = whereBorrower.Substring(0, whereBorrower.Length - 1);
-                        sentSMS(borrowerPhone, whereBorrower);
+                        borrowerNote = borrowerNote.Substring(0, borrowerNote.Length - 1);
+                        sentSMS(borrowerPhone, borrowerNote);
                     }
                     if (sponsor1Phone != string.Empty)
                     {
                         sponsor1Phone = sponsor1Phone.Substring(0, sponsor1Phone.Length - 1);
-                        whereSponsor1 = whereSponsor1.Substring(0, whereSponsor1.Length - 1);
-                        sentSMS(sponsor1Phone, whereSponsor1);
+                        sponsor1Note = sponsor1Note.Substring(0, sponsor1Note.Length - 1);
+                        sentSMS(sponsor1Phone, sponsor1Note);
                     }
                     if (sponsor2Phone != string.Empty)
                     {
                         sponsor2Phone = sponsor2Phone.Substring(0, sponsor2Phone.Length - 1);
-                        whereSponsor2 = whereSponsor2.Substring(0, whereSponsor2.Length - 1);
-                        sentSMS(sponsor2Phone, whereSponsor2);
+                        sponsor2Note = sponsor2Note.Substring(0, sponsor2Note.Length - 1);
+                        sentSMS(sponsor2Phone, sponsor2Note);
                     }
                     if (sponsor3Phone != string.Empty)
                     {
                         sponsor3Phone = sponsor3Phone.Substring(0, sponsor3Phone.Length - 1);
-                        whereSponsor3 = whereSponsor3.Substring(0, whereSponsor3.Length - 1);
-                        sentSMS(sponsor3Phone, whereSponsor3);
+                        sponsor3Note = sponsor3Note.Substring(0, sponsor3Note.Length - 1);
+                        sentSMS(sponsor3Phone, sponsor3Note);
                     }
                     if (sponsor4Phone != string.Empty)
                     {
                         sponsor4Phone = sponsor4Phone.Substring(0, sponsor4Phone.Length - 1);
-                        whereSponsor4 = whereSponsor4.Substring(0, whereSponsor4.Length - 1);
-                        sentSMS(sponsor4Phone, whereSponsor4);
+                        sponsor4Note = sponsor4Note.Substring(0, sponsor4Note.Length - 1);
+                        sentSMS(sponsor4Phone, sponsor4Note);
                     }
                     if (sponsor5Phone != string.Empty)
                     {
                         sponsor5Phone = sponsor5Phone.Substring(0, sponsor5Phone.Length - 1);
-                        whereSponsor5 = whereSponsor5.Substring(0, whereSponsor5.Length - 1);
-                        sentSMS(sponsor5Phone, whereSponsor5);
+                        sponsor5Note = sponsor5Note.Substring(0, sponsor5Note.Length - 1);
+                        sentSMS(sponsor5Phone, sponsor5Note);
                     }
 
 
@@ -382,13 +382,13 @@ namespace jallelix
         #endregion MethodBtn
 
         #region Method
-        string selectSMScontent(string nationalcode,string type,string faciNumber) {
+        string selectSMScontent(string userCode,string type,string faciNumber) {
             setSmsInfo();
             string x = string.Empty;
             sqliteCon.Open();
             string userInfo = "SELECT * FROM `tbl_users` WHERE `user_code` = @userCode LIMIT 0, 1";
             SQLiteCommand cmdUserInfo = new SQLiteCommand(userInfo, sqliteCon);
-            cmdUserInfo.Parameters.AddWithValue("@userCode", nationalcode);
+            cmdUserInfo.Parameters.AddWithValue("@userCode", userCode);
             cmdUserInfo.ExecuteNonQuery();
             SQLiteDataReader readerUserInfo = cmdUserInfo.ExecuteReader();
             while (readerUserInfo.Read())
@@ -502,20 +502,20 @@ namespace jallelix
         }
         string selectSQLITE(string table,string where,string field, params SQLiteParameter[] parameters)
         {
-            string x = string.Empty;
+            string value = string.Empty;
             sqliteCon.Open();
-            string userInfo = "SELECT * FROM `"+table+"` WHERE  "+ where + " LIMIT 0, 1";
-            SQLiteCommand cmdUserInfo = new SQLiteCommand(userInfo, sqliteCon);
-            cmdUserInfo.Parameters.AddRange(parameters);
-            cmdUserInfo.ExecuteNonQuery();
-            SQLiteDataReader readerUserInfo = cmdUserInfo.ExecuteReader();
-            while (readerUserInfo.Read())
+            string query = "SELECT * FROM `"+table+"` WHERE  "+ where + " LIMIT 0, 1";
+            SQLiteCommand cmd = new SQLiteCommand(query, sqliteCon);
+            cmd.Parameters.AddRange(parameters);
+            cmd.ExecuteNonQuery();
+            SQLiteDataReader reader = cmd.ExecuteReader();
+            while (reader.Read())
             {
-                x = readerUserInfo[field].ToString();
+                value = reader[field].ToString();
             }
             sqliteCon.Close();
 
-            return x;
+            return value;
         }
         void sentSMS(string phoneUsers,string smsContent)
         {
