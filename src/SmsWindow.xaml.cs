@@ -16,11 +16,6 @@ namespace jallelix
     {
         String user, pass, phone, api;
         private string dbConnectionString = "Data Source=database.sqlite;Version=3;";
-        int flag1 = 0;
-        int flag2 = 0;
-        int flag3 = 0;
-        int flag4 = 0;
-        int flag5= 0;
 
         public SmsWindow()
         {
@@ -62,36 +57,30 @@ namespace jallelix
         private void txt_sms_TextChanged(object sender, TextChangedEventArgs e)
         {
             int charCount = txt_sms.Text.Length;
-            flag1 = flag2 = flag3 = flag4 = flag5 = 0;
 
             if (charCount > 0 && charCount <= 70)
             {
                 lblCount.Content = 1;
             }
-            if (charCount > 70 && flag1 == 0)
+            if (charCount > 70)
             {
                 lblCount.Content = 2;
-                flag1 = 1;
             }
-            if (charCount > 132 && flag2 == 0)
+            if (charCount > 132)
             {
                 lblCount.Content = 3;
-                flag2 = 1;
             }
-            if (charCount > 198 && flag3 == 0)
+            if (charCount > 198)
             {
                 lblCount.Content = 4;
-                flag3 = 1;
             }
-            if (charCount > 264 && flag4 == 0)
+            if (charCount > 264)
             {
                 lblCount.Content = 5;
-                flag4 = 1;
             }
-            if (charCount > 330 && flag5 == 0)
+            if (charCount > 330)
             {
                 lblCount.Content = 6;
-                flag5 = 1;
             }
             lblChar.Content = charCount;
         }
@@ -99,32 +88,26 @@ namespace jallelix
         private void txt_sms_PreviewCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             int charCount = txt_sms.Text.Length;
-            flag1 = flag2 = flag3 = flag4 = flag5 = 0;
 
             if (charCount > 0 && charCount <= 70) {
                 lblCount.Content = 1;
             }
-            if (charCount > 70 && flag1 == 0)
+            if (charCount > 70)
             {
                 lblCount.Content = 2;
-                flag1 = 1;
             }
-            if (charCount > 132 && flag2 == 0) {
+            if (charCount > 132) {
                 lblCount.Content = 3;
-                flag2 = 1;
             }
-            if (charCount > 198 && flag3 == 0) {
+            if (charCount > 198) {
                 lblCount.Content = 4;
-                flag3 = 1;
             }
-            if (charCount > 264 && flag4 == 0)
+            if (charCount > 264)
             {
                 lblCount.Content = 5;
-                flag4 = 1;
             }
-            if (charCount > 330 && flag5 == 0){
+            if (charCount > 330){
                 lblCount.Content = 6;
-                flag5 = 1;
             }
 
             lblChar.Content = charCount;
