@@ -159,7 +159,7 @@ namespace jallelix
 
             catch (Exception x)
             {
-                System.Windows.MessageBox.Show(x.Message.ToString());
+                System.Windows.MessageBox.Show(x.Message);
             }
             finally
             {

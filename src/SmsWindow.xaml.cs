@@ -117,7 +117,7 @@ namespace jallelix
         {
             try
             {
-                string note = txt_sms.Text.ToString();
+                string note = txt_sms.Text;
                 string phoneNumb = lbl_phoneNumber.Content.ToString();
 
                 string json = null;

@@ -59,10 +59,10 @@ namespace jallelix
                 JObject json = JObject.Parse(text);
                 if (json["result"].ToString() == "True")
                 {
-                    string t = json["list"]["cash"].ToString();
+                    string cash = json["list"]["cash"].ToString();
                     try
                     {
-                        int intValue = Convert.ToInt32(t);
+                        int intValue = Convert.ToInt32(cash);
                         if (intValue < 100000)
                         {
                             txtPrice.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("#E64C3C");
@@ -203,8 +203,8 @@ namespace jallelix
         }
         private void btnSaveText_Click(object sender, RoutedEventArgs e)
         {
-            string s = txtSponsor.Text.ToString();
-            string b = txtBorrower.Text.ToString();
+            string s = txtSponsor.Text;
+            string b = txtBorrower.Text;
 
             saveChng("`sms_sponsor` = @sponsor, `sms_borrower` = @borrower", new SQLiteParameter("@sponsor", s), new SQLiteParameter("@borrower", b));
         }
@@ -370,7 +370,7 @@ namespace jallelix
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString(), "Error");
+                MessageBox.Show(ex.Message, "Error");
                 return;
             }
             finally

@@ -88,17 +88,17 @@ namespace jallelix
                 }
                 // txtIdHidden carries the row id for btnEdit_Click, which parses it as an int.
                 txtIdHidden.Text = id.ToString();
-                txtCode.Text = code.ToString();
-                txtName.Text = name.ToString();
-                txtNationalcode.Text = nationalcode.ToString();
-                txtTell.Text = tell.ToString();
-                txtPhone.Text = phone.ToString();
-                txtAddress.Text = address.ToString();
-                txtDesc.Text = desc.ToString();
+                txtCode.Text = code;
+                txtName.Text = name;
+                txtNationalcode.Text = nationalcode;
+                txtTell.Text = tell;
+                txtPhone.Text = phone;
+                txtAddress.Text = address;
+                txtDesc.Text = desc;
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
 
         }
@@ -129,13 +129,13 @@ namespace jallelix
                     desc = catRowView["user_desc"].ToString();
                 }
                 txtIdHidden.Text = id.ToString();
-                txtCode.Text = code.ToString();
-                txtName.Text = name.ToString();
-                txtNationalcode.Text = nationalcode.ToString();
-                txtTell.Text = tell.ToString();
-                txtPhone.Text = phone.ToString();
-                txtAddress.Text = address.ToString();
-                txtDesc.Text = desc.ToString();
+                txtCode.Text = code;
+                txtName.Text = name;
+                txtNationalcode.Text = nationalcode;
+                txtTell.Text = tell;
+                txtPhone.Text = phone;
+                txtAddress.Text = address;
+                txtDesc.Text = desc;
                 // Swapping the buttons switches the form into edit mode. btnEdit_Click restores
                 // btnNew after a successful duplicate check.
                 btnNew.Visibility = Visibility.Hidden;
@@ -143,7 +143,7 @@ namespace jallelix
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
         /// <summary>
@@ -375,13 +375,13 @@ namespace jallelix
         /// </summary>
         private void btnNew_Click(object sender, RoutedEventArgs e)
         {
-            string code = txtCode.Text.ToString();
-            string name = txtName.Text.ToString();
-            string nationalcode = txtNationalcode.Text.ToString();
-            string tell = txtTell.Text.ToString();
-            string phone = txtPhone.Text.ToString();
-            string address = txtAddress.Text.ToString();
-            string desc = txtDesc.Text.ToString();            
+            string code = txtCode.Text;
+            string name = txtName.Text;
+            string nationalcode = txtNationalcode.Text;
+            string tell = txtTell.Text;
+            string phone = txtPhone.Text;
+            string address = txtAddress.Text;
+            string desc = txtDesc.Text;            
             insert(code, name, nationalcode, tell, phone, address, desc);
         }
         /// <summary>
@@ -446,14 +446,14 @@ namespace jallelix
         private void btnEdit_Click(object sender, RoutedEventArgs e)
         {
             SQLiteConnection sqlite_connection = new SQLiteConnection(dbConnectionString);
-            int id = int.Parse(txtIdHidden.Text.ToString());
-            string code = txtCode.Text.ToString();
-            string name = txtName.Text.ToString();
-            string nationalcode = txtNationalcode.Text.ToString();
-            string tell = txtTell.Text.ToString();
-            string phone = txtPhone.Text.ToString();
-            string address = txtAddress.Text.ToString();
-            string desc = txtDesc.Text.ToString();
+            int id = int.Parse(txtIdHidden.Text);
+            string code = txtCode.Text;
+            string name = txtName.Text;
+            string nationalcode = txtNationalcode.Text;
+            string tell = txtTell.Text;
+            string phone = txtPhone.Text;
+            string address = txtAddress.Text;
+            string desc = txtDesc.Text;
             int count = 0;
             sqlite_connection.Open();
             // Excludes the edited row itself, so keeping an unchanged code is not reported as a
@@ -736,7 +736,7 @@ namespace jallelix
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
             finally
             {
