@@ -246,8 +246,7 @@ namespace jallelix
             try
             {
                 excel_con.Open();
-                System.Data.OleDb.OleDbDataReader dReader;
-                dReader = excel_cmd.ExecuteReader();
+                System.Data.OleDb.OleDbDataReader dReader = excel_cmd.ExecuteReader();
                 string borrowerCode = string.Empty;
                 string sponsor1Code = string.Empty;
                 string sponsor2Code = string.Empty;

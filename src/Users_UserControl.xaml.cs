@@ -678,11 +678,10 @@ namespace jallelix
                     string nationalCode = dReader[2].ToString();
                     int count = 0;
                     sqlite_connection.Open();
-                    SQLiteCommand cmd1;
                     // A row is skipped when either its code or its national ID is already in the
                     // database. Rows repeated within the same file are not compared with each
                     // other, since nothing is inserted until after the loop.
-                    cmd1 = new SQLiteCommand("SELECT COUNT(user_id) AS cnt FROM  `tbl_users` WHERE `user_code` = @code OR `user_nationalcode` = @nationalCode LIMIT 0, 1;", sqlite_connection);
+                    SQLiteCommand cmd1 = new SQLiteCommand("SELECT COUNT(user_id) AS cnt FROM  `tbl_users` WHERE `user_code` = @code OR `user_nationalcode` = @nationalCode LIMIT 0, 1;", sqlite_connection);
                     cmd1.Parameters.AddWithValue("@code", code);
                     cmd1.Parameters.AddWithValue("@nationalCode", nationalCode);
                     cmd1.ExecuteNonQuery();
